@@ -72,7 +72,7 @@ namespace RouterBypasser
             {
                 try
                 {
-                    data = new byte[1024];
+                    byte[] data = new byte[1024];
                     int recv = server.Receive(data);
                     try
                     {

@@ -67,7 +67,7 @@ namespace UdpPuncherTest
             {
                 try
                 {
-                    data = new byte[1024];
+                    byte[] data = new byte[1024];
                     int recv = server.Receive(data);
 
                     try

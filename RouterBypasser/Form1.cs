@@ -28,8 +28,8 @@ namespace RouterBypasser
 
             ipepReceiver = new IPEndPoint(IPAddress.Parse(tb_IP.Text), 16000);
             string host = Dns.GetHostName();
-            IPHostEntry ipadd = Dns.GetHostByName(host);
-            foreach (IPAddress ip in ipadd.AddressList)
+            IPHostEntry ipEntry = Dns.GetHostByName(host);
+            foreach (IPAddress ip in ipEntry.AddressList)
             {
                 HostIP = ip.ToString();
             }

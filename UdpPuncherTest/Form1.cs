@@ -80,12 +80,12 @@ namespace UdpPuncherTest
                         else
                             break;
                     }
-                    catch (ArgumentOutOfRangeException e)
+                    catch (ArgumentOutOfRangeException)
                     {
 
                     }
                 }
-                catch (SocketException se)
+                catch (SocketException)
                 {
 
                 }

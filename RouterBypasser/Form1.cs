@@ -24,8 +24,6 @@ namespace RouterBypasser
 
         private void bt_Punch_Click(object sender, EventArgs e)
         {
-            data = new byte[1024];
-
             ipepReceiver = new IPEndPoint(IPAddress.Parse(tb_IP.Text), 16000);
             string host = Dns.GetHostName();
             IPHostEntry ipEntry = Dns.GetHostByName(host);

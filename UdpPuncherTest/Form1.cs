@@ -17,7 +17,6 @@ namespace UdpPuncherTest
 
         private void bt_Punch_Click(object sender, EventArgs e)
         {
-            data = new byte[1024];
             ipepReceiver = new IPEndPoint(IPAddress.Parse(tb_IP.Text), 16000);
 
             // Get the local host IP address
